@@ -1,0 +1,7 @@
+namespace ELDEVEX
+{
+    public static class Version
+    {
+        public static string Current = "0.8";
+    }
+}
