@@ -46,5 +46,66 @@ namespace UltimateTALMEVIO.Tests
             Assert.Equal(3, lines.Length);
             Assert.StartsWith("Err, ", lines[2]);
         }
+
+        static (int exitCode, string output) RunLauncher(ReplacementServer server, string configHome)
+        {
+            ProcessStartInfo start = new ProcessStartInfo(Path.Combine(ReplacementServer.BinFolder, "ELDEVEX_config_updater.exe"))
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            };
+            start.EnvironmentVariables["http_proxy"] = server.Proxy;
+            start.EnvironmentVariables["XDG_CONFIG_HOME"] = configHome;
+            using (Process launcher = Process.Start(start))
+            {
+                if (!launcher.WaitForExit(60000)) launcher.Kill();
+                return (launcher.ExitCode, launcher.StandardOutput.ReadToEnd());
+            }
+        }
+
+        static string LocalCopy(string configHome) =>
+            Directory.GetFiles(configHome, "Ultimate_TALMEVIO_Control_Center.exe", SearchOption.AllDirectories).Single();
+
+        [Fact]
+        public void FirstStartDownloadsTheLatestReleaseAndStartsIt()
+        {
+            using (ReplacementServer server = new ReplacementServer(7))
+            {
+                string configHome = ReplacementServer.TempFolder();
+                (int exitCode, string output) = RunLauncher(server, configHome);
+
+                Assert.Equal(0, exitCode);
+                string copy = LocalCopy(configHome);
+                Assert.Equal("7", Path.GetFileName(Path.GetDirectoryName(copy)));
+                Assert.Equal(File.ReadAllBytes(server.ReleaseExe(7)), File.ReadAllBytes(copy));
+                Assert.Contains("stand-in running from " + copy, output);
+                Directory.Delete(configHome, true);
+            }
+        }
+
+        [Fact]
+        public void LocalCopyIsStartedWhenItsSizeMatchesAndDownloadedAgainWhenNot()
+        {
+            using (ReplacementServer server = new ReplacementServer(2))
+            {
+                string configHome = ReplacementServer.TempFolder();
+                RunLauncher(server, configHome);
+                string copy = LocalCopy(configHome);
+
+                DateTime old = new DateTime(2000, 1, 1);
+                File.SetLastWriteTime(copy, old);
+                (int exitCode, string output) = RunLauncher(server, configHome);
+                Assert.Equal(0, exitCode);
+                Assert.Equal(old, File.GetLastWriteTime(copy));
+                Assert.Contains("stand-in running from " + copy, output);
+
+                File.WriteAllText(copy, "other size");
+                (exitCode, output) = RunLauncher(server, configHome);
+                Assert.Equal(0, exitCode);
+                Assert.Equal(File.ReadAllBytes(server.ReleaseExe(2)), File.ReadAllBytes(copy));
+                Assert.Contains("stand-in running from " + copy, output);
+                Directory.Delete(configHome, true);
+            }
+        }
     }
 }
