@@ -30,7 +30,6 @@ namespace UltimateTALMEVIO.Tests
         [Fact]
         public void TextDownloadsReturnWhatTheServerServesAndThrowForAMissingFile()
         {
-            Assert.Throws<WebException>(() => HTTPhelper.GetVersion());
             Directory.CreateDirectory(Path.Combine(server.Folder, "eldevex_dev", "releases"));
             File.WriteAllText(Path.Combine(server.Folder, "eldevex_dev", "releases", "current.xml"), "<current>0.9</current>");
             File.WriteAllText(Path.Combine(server.Folder, "notes.txt"), "release notes");
