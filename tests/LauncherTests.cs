@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Ultimate_TALMEVIO_Launcher;
@@ -47,18 +48,18 @@ namespace UltimateTALMEVIO.Tests
             Assert.StartsWith("Err, ", lines[2]);
         }
 
-        static (int exitCode, string output) RunLauncher(ReplacementServer server, string configHome)
+        static (int exitCode, string output) RunLauncher(string proxy, string configHome, int milliseconds = 60000)
         {
             ProcessStartInfo start = new ProcessStartInfo(Path.Combine(ReplacementServer.BinFolder, "ELDEVEX_config_updater.exe"))
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
             };
-            start.EnvironmentVariables["http_proxy"] = server.Proxy;
+            start.EnvironmentVariables["http_proxy"] = proxy;
             start.EnvironmentVariables["XDG_CONFIG_HOME"] = configHome;
             using (Process launcher = Process.Start(start))
             {
-                if (!launcher.WaitForExit(60000)) launcher.Kill();
+                if (!launcher.WaitForExit(milliseconds)) { launcher.Kill(); launcher.WaitForExit(); }
                 return (launcher.ExitCode, launcher.StandardOutput.ReadToEnd());
             }
         }
@@ -72,7 +73,7 @@ namespace UltimateTALMEVIO.Tests
             using (ReplacementServer server = new ReplacementServer(7))
             {
                 string configHome = ReplacementServer.TempFolder();
-                (int exitCode, string output) = RunLauncher(server, configHome);
+                (int exitCode, string output) = RunLauncher(server.Proxy, configHome);
 
                 Assert.Equal(0, exitCode);
                 string copy = LocalCopy(configHome);
@@ -89,21 +90,56 @@ namespace UltimateTALMEVIO.Tests
             using (ReplacementServer server = new ReplacementServer(2))
             {
                 string configHome = ReplacementServer.TempFolder();
-                RunLauncher(server, configHome);
+                RunLauncher(server.Proxy, configHome);
                 string copy = LocalCopy(configHome);
 
                 DateTime old = new DateTime(2000, 1, 1);
                 File.SetLastWriteTime(copy, old);
-                (int exitCode, string output) = RunLauncher(server, configHome);
+                (int exitCode, string output) = RunLauncher(server.Proxy, configHome);
                 Assert.Equal(0, exitCode);
                 Assert.Equal(old, File.GetLastWriteTime(copy));
                 Assert.Contains("stand-in running from " + copy, output);
 
                 File.WriteAllText(copy, "other size");
-                (exitCode, output) = RunLauncher(server, configHome);
+                (exitCode, output) = RunLauncher(server.Proxy, configHome);
                 Assert.Equal(0, exitCode);
                 Assert.Equal(File.ReadAllBytes(server.ReleaseExe(2)), File.ReadAllBytes(copy));
                 Assert.Contains("stand-in running from " + copy, output);
+                Directory.Delete(configHome, true);
+            }
+        }
+
+        [Fact]
+        public void AReleaseCutOffHalfwayIsNeitherKeptNorStarted()
+        {
+            byte[] release = File.ReadAllBytes(Path.Combine(ReplacementServer.BinFolder, "ControlCenterStandIn.exe"));
+            int port = ReplacementServer.FreePort();
+            using (HttpListener server = new HttpListener())
+            {
+                server.Prefixes.Add("http://+:" + port + "/");
+                server.Start();
+                new Thread(() =>
+                {
+                    try
+                    {
+                        while (true)
+                        {
+                            HttpListenerContext context = server.GetContext();
+                            bool versions = context.Request.Url.AbsolutePath.EndsWith("eldevex_data.xml");
+                            byte[] body = versions ? Encoding.ASCII.GetBytes($"<versions><latest number=\"1\" size=\"{release.Length}\"/></versions>") : release;
+                            context.Response.ContentLength64 = body.Length;
+                            context.Response.OutputStream.Write(body, 0, versions ? body.Length : body.Length / 2);
+                            if (versions) context.Response.Close(); else context.Response.Abort();
+                        }
+                    }
+                    catch (HttpListenerException) { }
+                }) { IsBackground = true }.Start();
+
+                string configHome = ReplacementServer.TempFolder();
+                string output = RunLauncher("http://127.0.0.1:" + port, configHome, 10000).output;
+
+                Assert.DoesNotContain("stand-in running", output);
+                Assert.Empty(Directory.GetFiles(configHome, "*.exe", SearchOption.AllDirectories));
                 Directory.Delete(configHome, true);
             }
         }

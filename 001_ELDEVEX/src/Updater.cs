@@ -181,6 +181,8 @@ namespace ELDEVEX
                                 backgroundWorkerUpdater.ReportProgress(iProgressPercentage, "%");
                             }
 
+                            if (iRunningByteTotal < iSize) throw new IOException("Connection closed after " + iRunningByteTotal + " of " + iSize + " bytes");
+
                             streamLocal.Close();
                         }
 
@@ -193,6 +195,8 @@ namespace ELDEVEX
             catch (Exception ex)
             {
                 backgroundWorkerUpdater.ReportProgress(10, "Ouch, what happened here ? " + ex.Message);
+
+                if (File.Exists(fullPath)) File.Delete(fullPath);
             }
 
         }

@@ -31,7 +31,7 @@ namespace Ultimate_TALMEVIO_Launcher
             }
             catch (Exception ex)
             {
-                labelMessage.Text += "Ouch ! : " + ex.Message;
+                backgroundWorkerUpdater.ReportProgress(10, "Ouch ! : " + ex.Message);
             }
         }
 
