@@ -53,7 +53,7 @@ namespace ELDEVEX
 
                     System.Threading.Thread.Sleep(3000);
 
-                    StartULRScontrolCenter(fullPath);
+                    StartControlCenter(fullPath);
                 }
             }
             catch (Exception ex)
@@ -65,7 +65,7 @@ namespace ELDEVEX
         private static void SetupBackgroundThread(BackgroundWorker b)
         {
             backgroundWorkerUpdater = b;
-            backgroundWorkerUpdater.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundWorkerSerialInterpreter_RunWorkerCompleted);
+            backgroundWorkerUpdater.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundWorkerUpdater_RunWorkerCompleted);
         }
 
         private static void DownloadLastVersion(int lastVersion)
@@ -89,10 +89,10 @@ namespace ELDEVEX
         {
             backgroundWorkerUpdater.ReportProgress(20, "Latest version is " + lastVersion.ToString());
 
-            return GetLastDownloadedVersion(lastVersion, size);
+            return IsLastVersionDownloaded(lastVersion, size);
         }
 
-        private static void StartULRScontrolCenter(string fullPath)
+        private static void StartControlCenter(string fullPath)
         {
             if (File.Exists(fullPath))
             {
@@ -130,10 +130,10 @@ namespace ELDEVEX
             XmlNamespaceManager ns_manager = new XmlNamespaceManager(xmlDocument.NameTable);
             ns_manager.AddNamespace("bk", "urn:eldevex_version-schema");
 
-            XmlNode books_node = root.SelectSingleNode("/versions/latest", ns_manager);
+            XmlNode latest_node = root.SelectSingleNode("/versions/latest", ns_manager);
 
-            string last_number = books_node.Attributes["number"].InnerText;
-            string last_size = books_node.Attributes["size"].InnerText;           
+            string last_number = latest_node.Attributes["number"].InnerText;
+            string last_size = latest_node.Attributes["size"].InnerText;           
 
             number = Int32.Parse(last_number);
             size = Int32.Parse(last_size);
@@ -254,9 +254,9 @@ namespace ELDEVEX
             Application.DoEvents();
         }
 
-        private static bool GetLastDownloadedVersion(int i, int size)
+        private static bool IsLastVersionDownloaded(int number, int size)
         {
-            if (Directory.Exists(ELDEVEX.Updater.GetDirectoryELDEVEX(i)) &&
+            if (Directory.Exists(ELDEVEX.Updater.GetDirectoryELDEVEX(number)) &&
                 File.Exists(fullPath))
             {
 
@@ -270,7 +270,7 @@ namespace ELDEVEX
                     if (s1 != size)
                     {
 
-                        backgroundWorkerUpdater.ReportProgress(50, ELDEVEX.Updater.GetDirectoryELDEVEX(i) + " is not correctly downloaded.");
+                        backgroundWorkerUpdater.ReportProgress(50, ELDEVEX.Updater.GetDirectoryELDEVEX(number) + " is not correctly downloaded.");
 
                         return false;
 
@@ -278,13 +278,13 @@ namespace ELDEVEX
 
                 }
 
-                backgroundWorkerUpdater.ReportProgress(50, "Found file " + ELDEVEX.Updater.GetDirectoryELDEVEX(i));
+                backgroundWorkerUpdater.ReportProgress(50, "Found file " + ELDEVEX.Updater.GetDirectoryELDEVEX(number));
 
                 return true;
             }
             else
             {
-                backgroundWorkerUpdater.ReportProgress(50, ELDEVEX.Updater.GetDirectoryELDEVEX(i) + " not found.");
+                backgroundWorkerUpdater.ReportProgress(50, ELDEVEX.Updater.GetDirectoryELDEVEX(number) + " not found.");
 
                 return false;
             }
@@ -296,9 +296,9 @@ namespace ELDEVEX
             return Path.Combine(winPath, number.ToString());
         }
 
-        private static void backgroundWorkerSerialInterpreter_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private static void backgroundWorkerUpdater_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            StartULRScontrolCenter(fullPath);
+            StartControlCenter(fullPath);
 
         }
         
