@@ -35,14 +35,9 @@ namespace ELDEVEX
 
                 GetLastVersionNumberOnline(out lastVersion, out lastSize);
 
-                string dir = Path.Combine(ELDEVEX.Updater.GetDirectoryELDEVEX(lastVersion));
+                fullPath = Path.Combine(GetDirectoryELDEVEX(lastVersion), diskFileName);
 
-                fullPath = Path.Combine(dir, diskFileName);
-
-                bool b1 = CheckIfVersionAvailable(lastVersion, lastSize);
-
-
-                if (!b1)
+                if (!CheckIfVersionAvailable(lastVersion, lastSize))
                 {
 
 
@@ -75,14 +70,14 @@ namespace ELDEVEX
 
             Uri downFile = new Uri("http://updates.example/updates/" + lastVersion.ToString() + "/" + webFileName);
 
-            if (!Directory.Exists(ELDEVEX.Updater.GetDirectoryELDEVEX(lastVersion)))
+            if (!Directory.Exists(GetDirectoryELDEVEX(lastVersion)))
             {
-                backgroundWorkerUpdater.ReportProgress(30, "Create directory " + ELDEVEX.Updater.GetDirectoryELDEVEX(lastVersion));
+                backgroundWorkerUpdater.ReportProgress(30, "Create directory " + GetDirectoryELDEVEX(lastVersion));
 
-                Directory.CreateDirectory(ELDEVEX.Updater.GetDirectoryELDEVEX(lastVersion));
+                Directory.CreateDirectory(GetDirectoryELDEVEX(lastVersion));
             }
 
-            ELDEVEX.Updater.DownloadAsync(backgroundWorkerUpdater, downFile);
+            DownloadAsync(backgroundWorkerUpdater, downFile);
         }
 
         private static bool CheckIfVersionAvailable(int lastVersion, int size)
@@ -140,20 +135,15 @@ namespace ELDEVEX
 
         }
 
-        private static void DownloadAsync(BackgroundWorker backgroundWorkerUpdater, Uri u)
+        private static void DownloadAsync(BackgroundWorker backgroundWorkerUpdater, Uri url)
         {
             try
             {
-
-                string localPath = fullPath;
-
-                backgroundWorkerUpdater.ReportProgress(30, "Downloading file " + fullPath + System.Environment.NewLine + " from " + u.AbsoluteUri);
+                backgroundWorkerUpdater.ReportProgress(30, "Downloading file " + fullPath + System.Environment.NewLine + " from " + url.AbsoluteUri);
 
                 if (File.Exists(fullPath)) File.Delete(fullPath);
 
-                Uri httpSite = u;
-
-                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(httpSite);
+                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
                 HttpWebResponse response = (HttpWebResponse)req.GetResponse();
                 response.Close();
                 Int64 iSize = response.ContentLength;
@@ -162,9 +152,9 @@ namespace ELDEVEX
 
                 using (System.Net.WebClient client = new System.Net.WebClient())
                 {
-                    using (System.IO.Stream streamRemote = client.OpenRead(httpSite))
+                    using (System.IO.Stream streamRemote = client.OpenRead(url))
                     {
-                        using (Stream streamLocal = new FileStream(localPath, FileMode.Create, FileAccess.Write, FileShare.None))
+                        using (Stream streamLocal = new FileStream(fullPath, FileMode.Create, FileAccess.Write, FileShare.None))
                         {
                             int iByteSize = 0;
                             byte[] byteBuffer = new byte[iSize];
@@ -173,9 +163,7 @@ namespace ELDEVEX
                                 streamLocal.Write(byteBuffer, 0, iByteSize);
                                 iRunningByteTotal += iByteSize;
 
-                                double dIndex = (double)(iRunningByteTotal);
-                                double dTotal = (double)byteBuffer.Length;
-                                double dProgressPercentage = (dIndex / dTotal);
+                                double dProgressPercentage = (double)iRunningByteTotal / byteBuffer.Length;
                                 int iProgressPercentage = (int)(dProgressPercentage * 1000);
 
                                 backgroundWorkerUpdater.ReportProgress(iProgressPercentage, "%");
@@ -256,7 +244,7 @@ namespace ELDEVEX
 
         private static bool IsLastVersionDownloaded(int number, int size)
         {
-            if (Directory.Exists(ELDEVEX.Updater.GetDirectoryELDEVEX(number)) &&
+            if (Directory.Exists(GetDirectoryELDEVEX(number)) &&
                 File.Exists(fullPath))
             {
 
@@ -265,12 +253,10 @@ namespace ELDEVEX
 
                     FileInfo f = new FileInfo(fullPath);
 
-                    long s1 = f.Length;
-
-                    if (s1 != size)
+                    if (f.Length != size)
                     {
 
-                        backgroundWorkerUpdater.ReportProgress(50, ELDEVEX.Updater.GetDirectoryELDEVEX(number) + " is not correctly downloaded.");
+                        backgroundWorkerUpdater.ReportProgress(50, GetDirectoryELDEVEX(number) + " is not correctly downloaded.");
 
                         return false;
 
@@ -278,13 +264,13 @@ namespace ELDEVEX
 
                 }
 
-                backgroundWorkerUpdater.ReportProgress(50, "Found file " + ELDEVEX.Updater.GetDirectoryELDEVEX(number));
+                backgroundWorkerUpdater.ReportProgress(50, "Found file " + GetDirectoryELDEVEX(number));
 
                 return true;
             }
             else
             {
-                backgroundWorkerUpdater.ReportProgress(50, ELDEVEX.Updater.GetDirectoryELDEVEX(number) + " not found.");
+                backgroundWorkerUpdater.ReportProgress(50, GetDirectoryELDEVEX(number) + " not found.");
 
                 return false;
             }
@@ -292,8 +278,7 @@ namespace ELDEVEX
 
         private static string GetDirectoryELDEVEX(int number)
         {
-            string winPath = Application.UserAppDataPath;
-            return Path.Combine(winPath, number.ToString());
+            return Path.Combine(Application.UserAppDataPath, number.ToString());
         }
 
         private static void backgroundWorkerUpdater_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
